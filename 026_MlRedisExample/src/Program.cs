@@ -1,0 +1,59 @@
+using System;
+using System.Runtime.Caching;
+using StackExchange.Redis;
+
+namespace MlRedisExample
+{
+    internal class Program
+    {
+        private static void Main(string[] args)
+        {
+            var localCache = new MemoryCache("local");
+            string connStr = "rediscache.example,ssl=true,password=<redis-password>";
+
+            var redisConnection = ConnectionMultiplexer.Connect(connStr);
+            var db = redisConnection.GetDatabase();
+
+            var cacheKey = "time";
+
+            while (true)
+            {
+                var getLocalCache = (string) localCache[cacheKey];
+                if (getLocalCache != null)
+                {
+                    Console.WriteLine("local -> {0}", getLocalCache);
+                }
+                else
+                {
+                    if (getLocalCache == null)
+                    {
+                        // A missing or expired key casts to null, which falls through to making a
+                        // new value.
+                        getLocalCache = (string) db.StringGet(cacheKey);
+                        if (getLocalCache != null) Console.WriteLine("redis -> {0}", getLocalCache);
+                    }
+                }
+
+                if (getLocalCache == null)
+                {
+                    getLocalCache = DateTime.Now.ToString();
+
+                    Console.WriteLine("new -> {0}", getLocalCache);
+
+                    var redisTimeSpan = TimeSpan.FromSeconds(8);
+                    db.StringSet(cacheKey, getLocalCache, redisTimeSpan);
+                    // Only newly made values are stored locally; a value read from Redis is not.
+                    // With a 5s local and 8s remote lifetime and a 1s loop, each value prints
+                    // roughly as new, then local for about 4 seconds, then redis for about 3,
+                    // before a new one is made.
+                    localCache.Add(cacheKey, getLocalCache, new CacheItemPolicy
+                    {
+                        AbsoluteExpiration = DateTime.Now.AddSeconds(5)
+                    });
+                }
+
+                System.Threading.Thread.Sleep(1000);
+            }
+        }
+    }
+}
