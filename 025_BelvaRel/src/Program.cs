@@ -10,6 +10,7 @@ namespace BelvaRel
         static void Main(string[] args)
         {
             string path = @"C:\Temp\positions_export.csv";
+            if (args.Length > 0) path = args[0];
 
             // Distinct relies on anonymous types comparing by value, so equal coordinate pairs
             // collapse. The TempID is the pair's hash, so two different pairs can share an ID.

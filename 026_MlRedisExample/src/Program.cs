@@ -10,6 +10,7 @@ namespace MlRedisExample
         {
             var localCache = new MemoryCache("local");
             string connStr = "rediscache.example,ssl=true,password=<redis-password>";
+            if (args.Length > 0) connStr = args[0];
 
             var redisConnection = ConnectionMultiplexer.Connect(connStr);
             var db = redisConnection.GetDatabase();

@@ -8,6 +8,7 @@ namespace RedisExample
         static void Main(string[] args)
         {
             string connectionString = "cache.example,ssl=true,password=<REDIS_PASSWORD>";
+            if (args.Length > 0) connectionString = args[0];
             var connection = ConnectionMultiplexer.Connect(connectionString);
             var cache = connection.GetDatabase();
             string key = "time";
