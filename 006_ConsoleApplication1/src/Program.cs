@@ -16,10 +16,12 @@ namespace ConsoleApplication1
         {
             int currentMinWorkerThreads, currentMinCompThreads, currentMaxWorkerThreads, currentMaxCompThreads;
 
+            // The maximum is raised first: a minimum above the current maximum (200 under Mono on
+            // two cores) is refused.
+            ThreadPool.SetMaxThreads(4096, 4096);
             // Raising the minimum lets the pool start up to 256 threads without its usual
             // injection delay, so blocked work items get fresh threads quickly.
             ThreadPool.SetMinThreads(256, 256);
-            ThreadPool.SetMaxThreads(4096, 4096);
 
             ThreadPool.GetMinThreads(out  currentMinWorkerThreads, out currentMinCompThreads);
             ThreadPool.GetMaxThreads(out currentMaxWorkerThreads, out currentMaxCompThreads);
