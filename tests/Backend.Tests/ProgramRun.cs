@@ -20,6 +20,7 @@ namespace Backend.Tests
 
         readonly Process process;
         readonly StringBuilder output = new StringBuilder(), error = new StringBuilder();
+        readonly Thread[] readers;
 
         public ProgramRun(string folder, string arguments = "", string httpProxy = null)
         {
@@ -34,18 +35,19 @@ namespace Backend.Tests
             };
             if (httpProxy != null) info.EnvironmentVariables["http_proxy"] = httpProxy;
             process = Process.Start(info);
-            Collect(process.StandardOutput, output);
-            Collect(process.StandardError, error);
+            readers = new[] { Collect(process.StandardOutput, output), Collect(process.StandardError, error) };
         }
 
-        static void Collect(StreamReader reader, StringBuilder into)
+        static Thread Collect(StreamReader reader, StringBuilder into)
         {
-            new Thread(() =>
+            var thread = new Thread(() =>
             {
                 int c;
                 while ((c = reader.Read()) >= 0)
                     lock (into) into.Append((char)c);
-            }) { IsBackground = true }.Start();
+            }) { IsBackground = true };
+            thread.Start();
+            return thread;
         }
 
         public string Output { get { lock (output) return output.ToString().Replace("\r", ""); } }
@@ -79,7 +81,8 @@ namespace Backend.Tests
         public int WaitForExit(int seconds = 30)
         {
             Assert.IsTrue(process.WaitForExit(seconds * 1000), "Still running. Output so far:\n{0}", Output);
-            process.WaitForExit();
+            // What the program printed last may still be on its way through the readers.
+            foreach (var reader in readers) reader.Join();
             return process.ExitCode;
         }
 
