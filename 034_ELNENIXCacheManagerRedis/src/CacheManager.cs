@@ -1,8 +1,10 @@
 using StackExchange.Redis;
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO.Compression;
 using System.Linq;
+using System.Reflection;
 using System.Runtime.Caching;
 using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
@@ -61,7 +63,9 @@ namespace ELNENIX.CacheManager.Redis
             }
         }
 
-        public static T GetOrDrill<T>(Func<T> driller, TimeSpan timeout, string key, params string[] keys) => GetOrDrillAsync(driller, timeout, key, keys).Result;
+        // Task.Run leaves the caller's synchronization context behind, so blocking on Result can't
+        // hold up the awaits that need it.
+        public static T GetOrDrill<T>(Func<T> driller, TimeSpan timeout, string key, params string[] keys) => Task.Run(() => GetOrDrillAsync(driller, timeout, key, keys)).Result;
 
         /// <summary>
         /// Gets the value from the latest feasible cache level (none, local or Redis) or executes the supplied
@@ -79,6 +83,8 @@ namespace ELNENIX.CacheManager.Redis
         {
             var db = connection.GetDatabase();
             var cacheKey = string.Join("|", new[] { key }.Concat(keys));
+            // The driller runs at most once: the fallback below gives its value, or its exception, again
+            var drilled = new Lazy<T>(driller);
             try
             {
                 var maybe = await db.StringGetAsync(cacheKey);
@@ -88,7 +94,7 @@ namespace ELNENIX.CacheManager.Redis
                     {
                         // Let's drill and write
                         var driller_start = DateTime.Now;
-                        var resultado = driller();
+                        var resultado = drilled.Value;
                         var blah = await Write(resultado);
                         await db.StringSetAsync(cacheKey, blah, timeout);
                         if (EmitsDebugTrace) Trace.TraceInformation("CacheManager -> Drilling {0} in {1:N0}ms", cacheKey, (DateTime.Now - driller_start).TotalMilliseconds);
@@ -113,7 +119,7 @@ namespace ELNENIX.CacheManager.Redis
                     {
                         // Let's drill and write
                         var driller_start = DateTime.Now;
-                        var resultado = driller();
+                        var resultado = drilled.Value;
                         var uniqueKey = Guid.NewGuid().ToString();
                         await db.StringSetAsync(cacheKey, uniqueKey, timeout);
                         var blah = await Write(resultado);
@@ -125,11 +131,11 @@ namespace ELNENIX.CacheManager.Redis
                     return await Read<T>(maybe);
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-                // Redis's down or whatever
-                if (EmitsDebugTrace) Trace.TraceInformation("CacheManager -> Error retrieving cached value! Returning default<T>");
-                return default(T);
+                // Redis's down or its value can't be read: the driller gives the value instead
+                if (EmitsDebugTrace) Trace.TraceInformation("CacheManager -> Error retrieving cached value! Drilling: {0}", ex);
+                return drilled.Value;
             }
         }
 
@@ -142,7 +148,7 @@ namespace ELNENIX.CacheManager.Redis
         /// <param name="timeout">Not used: the default short retention time applies</param>
         /// <param name="key">First cache key the leading the composition: will be joined with other keys</param>
         /// <param name="keys">Additional cache keys, use this to compose a key that is unique enough in its execution context</param>
-        public static T GetOrDrillShort<T>(Func<T> driller, TimeSpan timeout, string key, params string[] keys) => GetOrDrillShortAsync(driller, timeout, key, keys).Result;
+        public static T GetOrDrillShort<T>(Func<T> driller, TimeSpan timeout, string key, params string[] keys) => Task.Run(() => GetOrDrillShortAsync(driller, timeout, key, keys)).Result;
 
         /// <summary>
         /// Calls GetOrDrill with the default short retention time
@@ -164,7 +170,7 @@ namespace ELNENIX.CacheManager.Redis
         /// <param name="timeout">Not used: the default long retention time applies</param>
         /// <param name="key">First cache key the leading the composition: will be joined with other keys</param>
         /// <param name="keys">Additional cache keys, use this to compose a key that is unique enough in its execution context</param>
-        public static T GetOrDrillLong<T>(Func<T> driller, TimeSpan timeout, string key, params string[] keys) => GetOrDrillLongAsync(driller, timeout, key, keys).Result;
+        public static T GetOrDrillLong<T>(Func<T> driller, TimeSpan timeout, string key, params string[] keys) => Task.Run(() => GetOrDrillLongAsync(driller, timeout, key, keys)).Result;
 
         /// <summary>
         /// Calls GetOrDrill with the default long retention time
@@ -215,11 +221,41 @@ namespace ELNENIX.CacheManager.Redis
             using (var gZip = !EnableGZipDeflate ? (Stream)msSer : (Stream)(new GZipStream(msSer, CompressionMode.Decompress)))
             {
                 if (typeof(T).GetCustomAttributes(typeof(SerializableAttribute), true).Any())
-                    return (T)formatter.Deserialize(gZip);
+                    return (T)new BinaryFormatter { Binder = new ExpectedTypesBinder(typeof(T)) }.Deserialize(gZip);
                 else
                     return (T)new DataContractSerializer(typeof(T)).ReadObject(gZip);
             }
         }, TaskCreationOptions.PreferFairness);
+
+        /// <summary>
+        /// Lets the formatter make only the types that T itself can hold: T, its base types, and the
+        /// types of their serialized fields, array elements and generic arguments, in turn. Bytes
+        /// naming any other type, which another party with access to Redis may have written, are
+        /// refused before that type is made.
+        /// </summary>
+        private sealed class ExpectedTypesBinder : SerializationBinder
+        {
+            private readonly HashSet<Type> expected = new HashSet<Type>();
+
+            public ExpectedTypesBinder(Type type) { Add(type); }
+
+            private void Add(Type type)
+            {
+                if (type == null || !expected.Add(type)) return;
+                if (type.HasElementType) Add(type.GetElementType());
+                foreach (var argument in type.GetGenericArguments()) Add(argument);
+                Add(type.BaseType);
+                foreach (var field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    if (!field.IsNotSerialized) Add(field.FieldType);
+            }
+
+            public override Type BindToType(string assemblyName, string typeName)
+            {
+                var type = expected.FirstOrDefault(t => t.FullName == typeName && t.Assembly.FullName == assemblyName);
+                if (type == null) throw new SerializationException(string.Format("CacheManager -> {0} is not a type the cached value can hold", typeName));
+                return type;
+            }
+        }
 
         #endregion Helpers
     }

@@ -36,10 +36,9 @@ namespace System.Linq
         /// <param name="distance">Distance from the given item to include in result</param>
         public static IEnumerable<T> TakeAround<T>(this IList<T> list, T item, int distance)
         {
-            // If the item is absent, IndexOf gives -1, so the window centres on -1 and yields up
-            // to distance-1 items from the start of the list.
+            // If the item is absent, IndexOf gives -1, and there is nothing around it.
             var itemIndex = list.IndexOf(item);
-            return TakeAround(list, itemIndex, distance);
+            return itemIndex < 0 ? Enumerable.Empty<T>() : TakeAround(list, itemIndex, distance);
         }
 
         /// <summary>
@@ -83,9 +82,9 @@ namespace System.Linq
             if (index >= args.Length - 1) return null;
 
             string risp = "";
-            // Collection stops at the first later argument containing a hyphen anywhere, so a
-            // value such as a negative number or hyphenated word is cut short there.
-            foreach (var s in args.Skip(index + 1).TakeWhile(w => w.Contains("-") == false))
+            // Collection stops at the next switch: an argument starting with a hyphen that is not a
+            // negative number. A value such as a date or hyphenated word is kept whole.
+            foreach (var s in args.Skip(index + 1).TakeWhile(w => !w.StartsWith("-") || (w.Length > 1 && char.IsDigit(w[1]))))
             {
                 risp += string.Format(" {0}", s.Trim(@"""".ToCharArray()));
             }

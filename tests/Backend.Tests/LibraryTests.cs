@@ -1,7 +1,10 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Runtime.Serialization;
+using System.Runtime.Serialization.Formatters.Binary;
+using System.Threading;
 using ELNENIX.CacheManager.Redis;
 using Microsoft.VisualStudio.TestTools.UnitTesting;
 using StackExchange.Redis;
@@ -20,6 +23,22 @@ namespace Backend.Tests
     {
         public int X;
         public int Y;
+    }
+
+    /// <summary>A serializable type that another party may store under a point's key.</summary>
+    [Serializable]
+    public class OtherType
+    {
+        public static bool Made;
+
+        [OnDeserializing]
+        void Making(StreamingContext context) { Made = true; }
+    }
+
+    /// <summary>A single UI thread's context while that thread waits: nothing posted to it runs.</summary>
+    class WaitingThreadContext : SynchronizationContext
+    {
+        public override void Post(SendOrPostCallback d, object state) { }
     }
 
     [DataContract]
@@ -132,17 +151,56 @@ namespace Backend.Tests
         }
 
         [TestMethod]
-        public void UnreachableRedisGivesTheDefault()
+        public void CacheErrorsFallBackToTheDrillerAndTheDrillersOwnErrorReachesTheCaller()
         {
+            var key = NewKey();
+            Redis.Database.StringSet(key, new byte[] { 1, 2, 3 });
+            Assert.AreEqual(4, CacheManager.GetOrDrill(() => new SerializablePoint { Y = 4 }, TimeSpan.FromMinutes(1), key).Y);
+
+            var drills = 0;
+            var error = Assert.ThrowsException<AggregateException>(() => CacheManager.GetOrDrill<string>(() => { drills++; throw new InvalidOperationException("no data"); }, TimeSpan.FromMinutes(1), NewKey()));
+            Assert.AreEqual("no data", error.InnerException.Message);
+            Assert.AreEqual(1, drills);
+
             CacheManager.RedisConnectionString = "127.0.0.1:1,abortConnect=false,connectTimeout=200,asyncTimeout=500";
             try
             {
-                Assert.IsNull(CacheManager.GetOrDrill(() => "drilled", TimeSpan.FromMinutes(1), NewKey()));
+                Assert.AreEqual("drilled", CacheManager.GetOrDrill(() => "drilled", TimeSpan.FromMinutes(1), NewKey()));
             }
             finally
             {
                 CacheManager.RedisConnectionString = Redis.ConnectionString;
             }
+        }
+
+        [TestMethod]
+        public void BytesOfAnotherTypeAreNotDeserialized()
+        {
+            var key = NewKey();
+            using (var bytes = new MemoryStream())
+            {
+                new BinaryFormatter().Serialize(bytes, new OtherType());
+                Redis.Database.StringSet(key, bytes.ToArray());
+            }
+            OtherType.Made = false;
+
+            Assert.AreEqual(4, CacheManager.GetOrDrill(() => new SerializablePoint { Y = 4 }, TimeSpan.FromMinutes(1), key).Y);
+            Assert.IsFalse(OtherType.Made);
+        }
+
+        [TestMethod]
+        public void SynchronousCallFromAWaitingUiThreadReturns()
+        {
+            string value = null;
+            var ui = new Thread(() =>
+            {
+                SynchronizationContext.SetSynchronizationContext(new WaitingThreadContext());
+                value = CacheManager.GetOrDrill(() => "drilled", TimeSpan.FromMinutes(1), NewKey());
+            }) { IsBackground = true };
+            ui.Start();
+
+            Assert.IsTrue(ui.Join(10000));
+            Assert.AreEqual("drilled", value);
         }
     }
 
@@ -160,13 +218,13 @@ namespace Backend.Tests
         }
 
         [TestMethod]
-        public void TakeAroundClipsAtBothEndsAndCentresOnMinusOneForAnAbsentItem()
+        public void TakeAroundClipsAtBothEndsAndGivesNothingForAnAbsentItem()
         {
             var list = new List<string> { "a", "b", "c", "d", "e" };
 
             CollectionAssert.AreEqual(new[] { "a", "b", "c" }, list.TakeAround("a", 2).ToArray());
             CollectionAssert.AreEqual(new[] { "c", "d", "e" }, list.TakeAround("e", 2).ToArray());
-            CollectionAssert.AreEqual(new[] { "a", "b" }, list.TakeAround("z", 2).ToArray());
+            Assert.AreEqual(0, list.TakeAround("z", 2).Count());
         }
 
         [TestMethod]
@@ -180,6 +238,11 @@ namespace Backend.Tests
             Assert.AreEqual("", args.TakeArgument("v"));
             Assert.IsNull(new[] { "-v" }.TakeArgument("v"));
             Assert.IsNull(args.TakeArgument("missing"));
+
+            var hyphenated = new[] { "-date", "2015-01-01", "-offset", "-5", "-path", "my-file.txt", "-v" };
+            Assert.AreEqual("2015-01-01", hyphenated.TakeArgument("date"));
+            Assert.AreEqual("-5", hyphenated.TakeArgument("offset"));
+            Assert.AreEqual("my-file.txt", hyphenated.TakeArgument("path"));
         }
     }
 }
