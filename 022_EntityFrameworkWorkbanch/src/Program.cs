@@ -7,6 +7,7 @@ using System.Data.Entity;
 using System.Data.Entity.Infrastructure;
 using System.Data.SqlClient;
 using System.Diagnostics;
+using System.IO;
 using System.Linq;
 using System.Net;
 using System.Xml;
@@ -635,8 +636,9 @@ namespace EntityFrameworkWorkbanch
                     using (var r = comm.ExecuteXmlReader())
                     {
                         // Checking EOF first stops the loop once the reader has run past the last
-                        // element.
-                        while (!r.EOF && r.ReadToFollowing("Invoice"))
+                        // element. ReadOuterXml leaves the reader on the node after the element,
+                        // which may be the next invoice already.
+                        while (!r.EOF && (r.IsStartElement("Invoice") || r.ReadToFollowing("Invoice")))
                             Console.WriteLine(r.ReadOuterXml());
                     }
                 }
@@ -651,11 +653,12 @@ namespace EntityFrameworkWorkbanch
                     conn.Open();
                     using (var r = comm.ExecuteXmlReader())
                     {
-                        while (!r.EOF && r.ReadToFollowing("Invoice"))
+                        while (!r.EOF && (r.IsStartElement("Invoice") || r.ReadToFollowing("Invoice")))
                         {
-                            // we read subtree, that is just for clarification
+                            // we read subtree as text, that is just for clarification, and
+                            // deserialize that copy
                             var x = r.ReadOuterXml();
-                            using (XmlReader sub = r.ReadSubtree()) // add using  System.Xml
+                            using (XmlReader sub = XmlReader.Create(new StringReader(x))) // add using  System.Xml
                             {
                                 object data = ser.Deserialize(sub); // values will be assigned serializer-reflected 
                             }
