@@ -27,8 +27,10 @@ namespace ConsoleApplication5
             // This cast only works because ProcessSomethingAsync passes the Func<int> itself as
             // the state.
             Func<int> caller = (Func<int>)ar.AsyncState;
+            // EndInvoke runs with or without a handler, so the call's resources are released.
+            int result = caller.EndInvoke(ar);
             if (internalProcessSomethingCompleted != null)
-                internalProcessSomethingCompleted(this, caller.EndInvoke(ar));
+                internalProcessSomethingCompleted(this, result);
         }
 
         public event EventHandler<int> ProcessSomethingCompleted

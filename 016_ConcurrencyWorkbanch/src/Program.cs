@@ -19,9 +19,11 @@ namespace ConcurrencyWorkbanch
 			{
 				while (true)
 				{
-					var delay = r.Next(100000, 10000000);
+					// Random is not safe for threads, so the workers take turns with it.
+					int delay, id;
+					lock (r) delay = r.Next(100000, 10000000);
 					Thread.SpinWait(i * delay);
-					var id = r.Next();
+					lock (r) id = r.Next();
 					lock (flag)
 					{
 						if (id % 23 == 0)

@@ -23,7 +23,7 @@ namespace LinqExamples
             //Projection
             //Select
             var query3 =
-                from i in items select new { items };
+                from i in items select new { i };
 
             int[][] itemArray = { new int[] { 1, 2, 3 }, new int[] { 4, 5, 6 }, new int[] { 7, 8, 9 } };
 

@@ -38,17 +38,18 @@ namespace RealTimeQueuedApplication
 
         private static void OnDataReaderTask()
         {
-            // Listen on port 8080 on all interfaces and accept a single client.
+            // Listen on port 8080 on all interfaces and accept one client at a time.
             var server = new TcpListener(IPAddress.Any, 8080);
             server.Start();
 
+            while (true)
             using (var client = server.AcceptTcpClient())
             using (var stream = client.GetStream())
             {
                 while (true)
                 {
                     // ReadByte blocks until data arrives and returns -1 once the client closes,
-                    // after which the loop keeps polling.
+                    // after which the next client is accepted.
                     var value = stream.ReadByte();
                     if (value >= 0)
                     {
@@ -59,6 +60,7 @@ namespace RealTimeQueuedApplication
                         stopwatch.Reset();
                         stopwatch.Start();
                     }
+                    else break;
 
                     // The one millisecond pause keeps the polling loops from spinning a core while
                     // queues are empty.

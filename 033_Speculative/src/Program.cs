@@ -49,13 +49,15 @@ namespace Speculative
             // cancelled worker ends faulted, holding an OperationCanceledException.
             var token = (CancellationToken)token_as_object;
             // The run time is 1 to 9 whole seconds, since the upper bound of Next is exclusive.
-            var endTime = DateTime.Now.AddSeconds(random.Next(1, 10));
+            // Random is not safe for threads, so the workers take turns with it.
+            DateTime endTime;
+            lock (random) endTime = DateTime.Now.AddSeconds(random.Next(1, 10));
             while(DateTime.Now < endTime)
             {
                 token.ThrowIfCancellationRequested();
                 System.Threading.Thread.Sleep(100);
             }
-            return random.Next(1, 1000);
+            lock (random) return random.Next(1, 1000);
         }
     }
 }
