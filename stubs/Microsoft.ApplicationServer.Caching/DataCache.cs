@@ -1,5 +1,5 @@
 // Stand-in for the cloud cache client's DataCache (not served here): only the members
-// 011_AzureCachesExample calls, kept in this process by System.Runtime.Caching.MemoryCache.
+// AzureCachesExample calls, kept in this process by System.Runtime.Caching.MemoryCache.
 using System;
 using System.Runtime.Caching;
 

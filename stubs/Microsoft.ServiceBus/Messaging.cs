@@ -1,5 +1,5 @@
 // Stand-in for the Service Bus topic client (not served here, and its cloud broker can't be had):
-// only the members 015_AzureTopicExample calls. Sender and listeners share one process, so the
+// only the members AzureTopicExample calls. Sender and listeners share one process, so the
 // broker is a set of in-process queues, one per subscription of a topic.
 using System;
 using System.Collections.Concurrent;

@@ -24,7 +24,7 @@ namespace Backend.Tests
 
         public ProgramRun(string folder, string arguments = "", string httpProxy = null)
         {
-            string exe = Path.Combine(Root, folder, "bin", Configuration, "net48", folder.Substring(4) + ".exe");
+            string exe = Path.Combine(Root, folder, "bin", Configuration, "net48", folder + ".exe");
             var info = new ProcessStartInfo("mono", string.Format("\"{0}\" {1}", exe, arguments))
             {
                 UseShellExecute = false,

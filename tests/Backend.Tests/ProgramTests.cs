@@ -21,7 +21,7 @@ namespace Backend.Tests
         [TestMethod]
         public void BeginInvokePollingPrintsDotsOkTwiceAndEnd()
         {
-            using (var run = new ProgramRun("002_ConsoleApplication2"))
+            using (var run = new ProgramRun("ConsoleApplication2"))
             {
                 run.WaitFor(o => o.Contains("END\n"));
                 StringAssert.Matches(run.Output, new Regex(@"^Starting data computation\.+ OK\nStarting hash computation\.+ OK\nEND\n$"));
@@ -32,7 +32,7 @@ namespace Backend.Tests
         [TestMethod]
         public void FromAsyncGivesBothResults()
         {
-            using (var run = new ProgramRun("004_ConsoleApplication6"))
+            using (var run = new ProgramRun("ConsoleApplication6"))
             {
                 run.WaitFor(o => Count(o, @"From async [12]: \d+\n") == 2);
                 CollectionAssert.AreEqual(new[] { 1, 2 }, run.Numbers(@"From async (\d):"));
@@ -43,7 +43,7 @@ namespace Backend.Tests
         [TestMethod]
         public void InterlockedIncrementsReachTwenty()
         {
-            using (var run = new ProgramRun("005_ConsoleApplication8"))
+            using (var run = new ProgramRun("ConsoleApplication8"))
             {
                 run.WaitFor(o => Count(o, @"Interlocked increment: \d+\n") == 10);
                 Assert.AreEqual(20, run.Numbers(@"Interlocked increment: (\d+)").Max());
@@ -53,7 +53,7 @@ namespace Backend.Tests
         [TestMethod]
         public void ThreadPoolLimitsThenCountedLines()
         {
-            using (var run = new ProgramRun("006_ConsoleApplication1"))
+            using (var run = new ProgramRun("ConsoleApplication1"))
             {
                 run.WaitFor(o => Count(o, @"-> c= \d+\n") >= 3);
                 StringAssert.StartsWith(run.Output, "ThreadPool\tMin:256\tMax:4096\n");
@@ -64,7 +64,7 @@ namespace Backend.Tests
         [TestMethod]
         public void UnhandledExceptionKillsTheProcess()
         {
-            using (var run = new ProgramRun("007_ConsoleApplication18"))
+            using (var run = new ProgramRun("ConsoleApplication18"))
             {
                 Assert.AreNotEqual(0, run.WaitForExit());
                 StringAssert.Contains(run.Error, "System.Exception: HI");
@@ -74,7 +74,7 @@ namespace Backend.Tests
         [TestMethod]
         public void CallbacksReturnAfterEnd()
         {
-            using (var run = new ProgramRun("008_ConsoleApplication4"))
+            using (var run = new ProgramRun("ConsoleApplication4"))
             {
                 run.WaitFor(o => Count(o, @"Async operation returned \d+\n") == 3);
                 StringAssert.StartsWith(run.Output, "END\n");
@@ -99,7 +99,7 @@ namespace Backend.Tests
             });
             server.Start();
             var proxy = string.Format("http://127.0.0.1:{0}/", ((IPEndPoint)listener.LocalEndpoint).Port);
-            using (var run = new ProgramRun("009_ConsoleApplication3", httpProxy: proxy))
+            using (var run = new ProgramRun("ConsoleApplication3", httpProxy: proxy))
             {
                 run.WaitFor(o => o.Contains("END\n"));
                 StringAssert.Contains(run.Output, "Total size: 3.0KB\n");
@@ -110,7 +110,7 @@ namespace Backend.Tests
         [TestMethod]
         public void SyncValueEndThenAsyncValueFromTheEvent()
         {
-            using (var run = new ProgramRun("010_ConsoleApplication5"))
+            using (var run = new ProgramRun("ConsoleApplication5"))
             {
                 run.WaitFor(o => o.Contains("Async value"), 20);
                 StringAssert.Matches(run.Output, new Regex(@"^Sync value: \d+\nEND\nAsync value: \d+"));
@@ -132,14 +132,14 @@ namespace Backend.Tests
         [TestMethod]
         public void DataCacheKeepsTheTimeForFiveSeconds()
         {
-            using (var run = new ProgramRun("011_AzureCachesExample"))
+            using (var run = new ProgramRun("AzureCachesExample"))
                 AssertTimeCachedForFiveSeconds(run);
         }
 
         [TestMethod]
         public void AttachedChildFinishesBeforeItsParent()
         {
-            using (var run = new ProgramRun("012_ConsoleApplication10"))
+            using (var run = new ProgramRun("ConsoleApplication10"))
             {
                 run.WaitFor(o => o.Contains("Task1 OK\n"));
                 var lines = run.Output.Split('\n').ToList();
@@ -152,7 +152,7 @@ namespace Backend.Tests
         [TestMethod]
         public void LockAndMonitorPrintNothingAndEndOnEnter()
         {
-            using (var run = new ProgramRun("013_ConsoleApplication9"))
+            using (var run = new ProgramRun("ConsoleApplication9"))
             {
                 Assert.AreEqual(0, run.Enter());
                 Assert.AreEqual("", run.Output);
@@ -162,7 +162,7 @@ namespace Backend.Tests
         [TestMethod]
         public void TopicMessageReachesBothSubscriptionsOnce()
         {
-            using (var run = new ProgramRun("015_AzureTopicExample"))
+            using (var run = new ProgramRun("AzureTopicExample"))
             {
                 run.WaitFor(o => o.Contains("Write a message"));
                 Thread.Sleep(1000);
@@ -177,7 +177,7 @@ namespace Backend.Tests
         [TestMethod]
         public void WorkersPrintIdsThatAreMultiplesOf23()
         {
-            using (var run = new ProgramRun("016_ConcurrencyWorkbanch"))
+            using (var run = new ProgramRun("ConcurrencyWorkbanch"))
             {
                 run.WaitFor(o => Count(o, @"New id: \d+\n") >= 1, 120);
                 Assert.IsTrue(run.Numbers(@"New id: (\d+)").All(n => n % 23 == 0));
@@ -187,7 +187,7 @@ namespace Backend.Tests
         [TestMethod]
         public void ThreeTasksPrintOneTwoThree()
         {
-            using (var run = new ProgramRun("017_ConsoleApplication11"))
+            using (var run = new ProgramRun("ConsoleApplication11"))
             {
                 run.WaitFor(o => Count(o, @"\d\n") == 3);
                 CollectionAssert.AreEquivalent(new[] { 1, 2, 3 }, run.Numbers(@"(\d)\n"));
@@ -198,7 +198,7 @@ namespace Backend.Tests
         [TestMethod]
         public void WaitAllGathersBothFailures()
         {
-            using (var run = new ProgramRun("018_ConsoleApplication12"))
+            using (var run = new ProgramRun("ConsoleApplication12"))
             {
                 run.WaitFor(o => Count(o, @"Hi \d\n") == 2);
                 CollectionAssert.AreEquivalent(new[] { 1, 2 }, run.Numbers(@"Hi (\d)"));
@@ -208,7 +208,7 @@ namespace Backend.Tests
         [TestMethod]
         public void BarrierReleasesAllFourTogether()
         {
-            using (var run = new ProgramRun("019_ConsoleApplication14"))
+            using (var run = new ProgramRun("ConsoleApplication14"))
             {
                 run.WaitFor(o => Count(o, "Completed\n") == 4, 20);
                 StringAssert.Matches(run.Output, new Regex(@"^(.* Waiting barrier\.\.\.\n){4}Barrier reached successfully!\n(.* Completed\n){4}$"));
@@ -218,14 +218,14 @@ namespace Backend.Tests
         [TestMethod]
         public void MainThreadAndTasksPrintTheirIds()
         {
-            using (var run = new ProgramRun("020_ConsoleApplication16"))
+            using (var run = new ProgramRun("ConsoleApplication16"))
                 run.WaitFor(o => Count(o, @"Thread \d+\n") == 6);
         }
 
         [TestMethod]
         public void ThreadLocalAndThreadStaticStartAfreshOnEachThread()
         {
-            using (var run = new ProgramRun("021_ConsoleApplication7"))
+            using (var run = new ProgramRun("ConsoleApplication7"))
             {
                 run.WaitFor(o => Count(o, "Interlocked: \\d+\n") == 10);
                 Assert.AreEqual(10, Count(run.Output, "\tLocalized: 11\tStatic: 1\t"));
@@ -236,7 +236,7 @@ namespace Backend.Tests
         [TestMethod]
         public void EntityFrameworkLoadsTheModelAndStopsOnOpeningSqlServer()
         {
-            using (var run = new ProgramRun("022_EntityFrameworkWorkbanch"))
+            using (var run = new ProgramRun("EntityFrameworkWorkbanch"))
             {
                 Assert.AreNotEqual(0, run.WaitForExit(60));
                 StringAssert.Contains(run.Error, "System.Data.Entity.Core.EntityException: The underlying provider failed on Open.");
@@ -247,7 +247,7 @@ namespace Backend.Tests
         [TestMethod]
         public void PlinqOverTheSlowIteratorPrintsMultiplesOf12()
         {
-            using (var run = new ProgramRun("023_EnumeratorExample"))
+            using (var run = new ProgramRun("EnumeratorExample"))
             {
                 run.WaitFor(o => Count(o, @"-> \d+\n") >= 2, 60);
                 Assert.IsTrue(run.Numbers(@"-> (\d+)").All(n => n % 12 == 0));
@@ -257,7 +257,7 @@ namespace Backend.Tests
         [TestMethod]
         public void LinqQueriesAreBuiltAndNothingIsPrinted()
         {
-            using (var run = new ProgramRun("024_LinqExamples"))
+            using (var run = new ProgramRun("LinqExamples"))
             {
                 Assert.AreEqual(0, run.WaitForExit());
                 Assert.AreEqual("", run.Output);
@@ -267,7 +267,7 @@ namespace Backend.Tests
         [TestMethod]
         public void PositionsAreTimedAndAllFoundInMemoryCache()
         {
-            using (var run = new ProgramRun("025_BelvaRel", "025_BelvaRel/positions_export.csv"))
+            using (var run = new ProgramRun("BelvaRel", "BelvaRel/positions_export.csv"))
             {
                 run.WaitFor(o => o.Contains("misses\n"));
                 StringAssert.Matches(run.Output, new Regex(@"^By lat/lon \d+ms\nBy string equals \d+ms\nBy string dictionary \d+ms\nBy MemoryCache \d+ms with 0 misses\n$"));
@@ -278,7 +278,7 @@ namespace Backend.Tests
         public void TwoLevelCacheServesNewThenLocalThenRedis()
         {
             Redis.Database.KeyDelete("time");
-            using (var run = new ProgramRun("026_MlRedisExample", "localhost:6379"))
+            using (var run = new ProgramRun("MlRedisExample", "localhost:6379"))
             {
                 run.WaitFor(o => o.Contains("redis ->"), 20);
                 StringAssert.Matches(run.Output, new Regex(@"^new -> (.+)\n(local -> \1\n)+redis -> \1\n"));
@@ -288,7 +288,7 @@ namespace Backend.Tests
         [TestMethod]
         public void InvoiceIsSavedSequentiallyThenInParallel()
         {
-            using (var run = new ProgramRun("027_Parallelism"))
+            using (var run = new ProgramRun("Parallelism"))
             {
                 Assert.AreEqual(0, run.WaitForExit());
                 Assert.AreEqual(2, Count(run.Output, "Invoice 10 saved for order 125213\n"));
@@ -300,14 +300,14 @@ namespace Backend.Tests
         [TestMethod]
         public void ChunkPartitionerFeedsPlinq()
         {
-            using (var run = new ProgramRun("028_Partitions"))
+            using (var run = new ProgramRun("Partitions"))
                 run.WaitFor(o => Count(o, @"Item \d+ Task \d+ Thread \d+\n") >= 3);
         }
 
         [TestMethod]
         public void SecondStepSeesOnlyEvenNumbers()
         {
-            using (var run = new ProgramRun("029_PlinqExamples"))
+            using (var run = new ProgramRun("PlinqExamples"))
             {
                 run.WaitFor(o => Count(o, @"Step 2 -> Checking \d+\n") >= 2);
                 var first = run.Numbers(@"Step 1 -> Checking (\d+)");
@@ -318,7 +318,7 @@ namespace Backend.Tests
         [TestMethod]
         public void QueuedServerDropsConsecutiveRepeats()
         {
-            using (var run = new ProgramRun("031_RealTimeQueuedApplication"))
+            using (var run = new ProgramRun("RealTimeQueuedApplication"))
             using (var client = new TcpClient())
             {
                 for (var tries = 0; !client.Connected; tries++)
@@ -336,14 +336,14 @@ namespace Backend.Tests
         public void RedisKeepsTheTimeForFiveSeconds()
         {
             Redis.Database.KeyDelete("time");
-            using (var run = new ProgramRun("032_RedisExample", "localhost:6379"))
+            using (var run = new ProgramRun("RedisExample", "localhost:6379"))
                 AssertTimeCachedForFiveSeconds(run);
         }
 
         [TestMethod]
         public void FastestWorkerWinsAndTheOthersAreCancelled()
         {
-            using (var run = new ProgramRun("033_Speculative"))
+            using (var run = new ProgramRun("Speculative"))
             {
                 run.WaitFor(o => o.Contains("from task index"), 20);
                 StringAssert.Matches(run.Output, new Regex(@"^The fastest result is \d+ from task index [0-2]\n$"));
@@ -354,7 +354,7 @@ namespace Backend.Tests
         [TestMethod]
         public void IteratorIsConsumedTwoAtATime()
         {
-            using (var run = new ProgramRun("036_YieldParallelism"))
+            using (var run = new ProgramRun("YieldParallelism"))
             {
                 run.WaitFor(o => o.Contains("END\n"), 40);
                 var all = Enumerable.Range(0, 10).ToArray();
