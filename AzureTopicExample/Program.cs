@@ -12,10 +12,10 @@ namespace AzureTopicExample
 
         static void Main(string[] args)
         {
-           var _topicClient = TopicClient.CreateFromConnectionString(connectionString, topicName);
+            var topicClient = TopicClient.CreateFromConnectionString(connectionString, topicName);
 
-            StartSubscription1Async();
             StartSubscription2Async();
+            StartSubscription1Async();
 
             while (true)
             {
@@ -24,7 +24,7 @@ namespace AzureTopicExample
                 var text = Console.ReadLine();
                 // The topic copies each message to every subscription, so both listeners print the
                 // same text.
-                _topicClient.Send(new BrokeredMessage(text));
+                topicClient.Send(new BrokeredMessage(text));
                 Console.WriteLine("RETURN TO CONTINUE");
                 Console.ReadLine();
             }
@@ -35,28 +35,27 @@ namespace AzureTopicExample
 
         static Task SubcribeToTopicAsync(string subscriptionName, Action<BrokeredMessage> messageHandler)
         {
-            var task = Task.Factory.StartNew(() =>
+            return Task.Factory.StartNew(() =>
             {
                 // Each listener builds its own client on its own long-running thread, so both
                 // subscriptions poll in parallel.
-                var _subscriptionClient1 = SubscriptionClient.CreateFromConnectionString(connectionString, topicName, subscriptionName);
+                var subscriptionClient = SubscriptionClient.CreateFromConnectionString(connectionString, topicName, subscriptionName);
 
                 while (true)
                 {
                     // Receive returns null once the 3-second wait ends empty, so the loop re-polls
                     // rather than exiting.
-                    var result = _subscriptionClient1.Receive(TimeSpan.FromSeconds(3));
+                    var result = subscriptionClient.Receive(TimeSpan.FromSeconds(3));
                     if (result != null)
                     {
                         messageHandler(result);
                     }
                 }
             }, TaskCreationOptions.LongRunning);
-            return task;
 
         }
 
-        private static void StartSubscription2Async()
+        private static void StartSubscription1Async()
         {
             var subscription = "sub1";
             // The returned task is discarded, so the listener runs detached and an exception in it
@@ -74,7 +73,7 @@ namespace AzureTopicExample
             });
         }
 
-        private static void StartSubscription1Async()
+        private static void StartSubscription2Async()
         {
             var subscription = "sub2";
             SubcribeToTopicAsync(subscription, msg =>
