@@ -41,7 +41,7 @@ namespace LinqExamples
             IEnumerable<int> query10 = items.Skip(10);
             // Skipping 20 then taking 10 yields the values 21 through 30. The order matters, since
             // Take(10).Skip(20) would yield nothing.
-            IEnumerable<int> query1001 = items.Skip(20).Take(10);
+            IEnumerable<int> query11 = items.Skip(20).Take(10);
             
             //Join
             var invoices = new[] { new { InvoiceID = 10, Total = 44.50 }, new { InvoiceID = 11, Total = 34.50 }, new { InvoiceID = 12, Total = 74.50 } };
