@@ -15,11 +15,11 @@ namespace Partitions
             ThreadPool.SetMinThreads(64, 64);
          
             int[] inputlist = Enumerable.Range(1, 1000).ToArray();
-            var port = new MyChunkPartitioner(inputlist);
+            var partitioner = new MyChunkPartitioner(inputlist);
            
             // Each worker gets one fixed chunk, so with the two-second pause the run time follows
             // the largest chunk.
-            port.AsParallel().ForAll((item) =>
+            partitioner.AsParallel().ForAll((item) =>
             {
                 Console.WriteLine("Item {0} Task {1} Thread {2}", item, Task.CurrentId, Thread.CurrentThread.ManagedThreadId);
                 System.Threading.Thread.Sleep(2000);
