@@ -95,8 +95,8 @@ namespace ELNENIX.CacheManager.Redis
                         // Let's drill and write
                         var driller_start = DateTime.Now;
                         var resultado = drilled.Value;
-                        var blah = await Write(resultado);
-                        await db.StringSetAsync(cacheKey, blah, timeout);
+                        var serialized = await Write(resultado);
+                        await db.StringSetAsync(cacheKey, serialized, timeout);
                         if (EmitsDebugTrace) Trace.TraceInformation("CacheManager -> Drilling {0} in {1:N0}ms", cacheKey, (DateTime.Now - driller_start).TotalMilliseconds);
                         return resultado;
                     }
@@ -122,8 +122,8 @@ namespace ELNENIX.CacheManager.Redis
                         var resultado = drilled.Value;
                         var uniqueKey = Guid.NewGuid().ToString();
                         await db.StringSetAsync(cacheKey, uniqueKey, timeout);
-                        var blah = await Write(resultado);
-                        await db.StringSetAsync(uniqueKey, blah, timeout);
+                        var serialized = await Write(resultado);
+                        await db.StringSetAsync(uniqueKey, serialized, timeout);
                         localCache.Add(uniqueKey, resultado, new CacheItemPolicy { AbsoluteExpiration = DateTimeOffset.Now.AddTicks(timeout.Ticks) });
                         if (EmitsDebugTrace) Trace.TraceInformation("CacheManager -> Drilling {0} in {1:N0}ms", cacheKey, (DateTime.Now - driller_start).TotalMilliseconds);
                         return resultado;
@@ -196,7 +196,7 @@ namespace ELNENIX.CacheManager.Redis
             if (typeof(T).GetCustomAttributes(typeof(SerializableAttribute), true).Any())
                 using (var msSer = new MemoryStream())
                 {
-                    using (var gZip = !EnableGZipDeflate ? (Stream)msSer : (Stream)(new GZipStream(msSer, CompressionLevel.Fastest)))
+                    using (var gZip = !EnableGZipDeflate ? (Stream)msSer : new GZipStream(msSer, CompressionLevel.Fastest))
                     {
                         // CLR serializable object, use native serializer
                         formatter.Serialize(gZip, arg);
@@ -205,7 +205,7 @@ namespace ELNENIX.CacheManager.Redis
                 }
             using (var msSer = new MemoryStream())
             {
-                using (var gZip = !EnableGZipDeflate ? (Stream)msSer : (Stream)(new GZipStream(msSer, CompressionLevel.Fastest)))
+                using (var gZip = !EnableGZipDeflate ? (Stream)msSer : new GZipStream(msSer, CompressionLevel.Fastest))
                 {
                     // Custom serialization, use DataContractSerializer
                     new DataContractSerializer(typeof(T)).WriteObject(gZip, arg);
@@ -218,7 +218,7 @@ namespace ELNENIX.CacheManager.Redis
         {
             if (typeof(T).Equals(typeof(string))) return (T)(object)(string)value;
             using (var msSer = new MemoryStream(value))
-            using (var gZip = !EnableGZipDeflate ? (Stream)msSer : (Stream)(new GZipStream(msSer, CompressionMode.Decompress)))
+            using (var gZip = !EnableGZipDeflate ? (Stream)msSer : new GZipStream(msSer, CompressionMode.Decompress))
             {
                 if (typeof(T).GetCustomAttributes(typeof(SerializableAttribute), true).Any())
                     return (T)new BinaryFormatter { Binder = new ExpectedTypesBinder(typeof(T)) }.Deserialize(gZip);
