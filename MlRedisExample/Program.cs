@@ -19,35 +19,34 @@ namespace MlRedisExample
 
             while (true)
             {
-                var getLocalCache = (string) localCache[cacheKey];
-                if (getLocalCache != null)
+                var time = (string) localCache[cacheKey];
+                if (time != null)
                 {
-                    Console.WriteLine("local -> {0}", getLocalCache);
+                    Console.WriteLine("local -> {0}", time);
                 }
                 else
                 {
-                    if (getLocalCache == null)
+                    if (time == null)
                     {
                         // A missing or expired key casts to null, which falls through to making a
                         // new value.
-                        getLocalCache = (string) db.StringGet(cacheKey);
-                        if (getLocalCache != null) Console.WriteLine("redis -> {0}", getLocalCache);
+                        time = (string) db.StringGet(cacheKey);
+                        if (time != null) Console.WriteLine("redis -> {0}", time);
                     }
                 }
 
-                if (getLocalCache == null)
+                if (time == null)
                 {
-                    getLocalCache = DateTime.Now.ToString();
+                    time = DateTime.Now.ToString();
 
-                    Console.WriteLine("new -> {0}", getLocalCache);
+                    Console.WriteLine("new -> {0}", time);
 
-                    var redisTimeSpan = TimeSpan.FromSeconds(8);
-                    db.StringSet(cacheKey, getLocalCache, redisTimeSpan);
+                    db.StringSet(cacheKey, time, TimeSpan.FromSeconds(8));
                     // Only newly made values are stored locally; a value read from Redis is not.
                     // With a 5s local and 8s remote lifetime and a 1s loop, each value prints
                     // roughly as new, then local for about 4 seconds, then redis for about 3,
                     // before a new one is made.
-                    localCache.Add(cacheKey, getLocalCache, new CacheItemPolicy
+                    localCache.Add(cacheKey, time, new CacheItemPolicy
                     {
                         AbsoluteExpiration = DateTime.Now.AddSeconds(5)
                     });
