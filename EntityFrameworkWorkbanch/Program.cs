@@ -552,15 +552,15 @@ namespace EntityFrameworkWorkbanch
                 {
                     conn1.Open();
                     conn2.Open();
-                    using (var comm00 = new SqlCommand("SELECT TOP 100000 * FROM Invoice", conn1))
-                    using (var reader2 = comm00.ExecuteReader())
+                    using (var comm = new SqlCommand("SELECT TOP 100000 * FROM Invoice", conn1))
+                    using (var reader = comm.ExecuteReader())
                     {
-                        while (reader2.Read())
+                        while (reader.Read())
                         {
-                            var InvoiceID = (int)reader2["InvoiceID"];
-                            var CustomerCustomerID = (int)reader2["CustomerCustomerID"];
-                            var Number = (string)reader2["Number"];
-                            var Date = (DateTime)reader2["Date"];
+                            var InvoiceID = (int)reader["InvoiceID"];
+                            var CustomerCustomerID = (int)reader["CustomerCustomerID"];
+                            var Number = (string)reader["Number"];
+                            var Date = (DateTime)reader["Date"];
                             if (Number.EndsWith("0"))
                             {
                                 // INSERT ... SELECT with parameters inserts exactly one row per
