@@ -278,7 +278,7 @@ namespace Backend.Tests
         public void TwoLevelCacheServesNewThenLocalThenRedis()
         {
             Redis.Database.KeyDelete("time");
-            using (var run = new ProgramRun("MlRedisExample", "localhost:6379"))
+            using (var run = new ProgramRun("MlRedisExample", Redis.ConnectionString))
             {
                 run.WaitFor(o => o.Contains("redis ->"), 20);
                 StringAssert.Matches(run.Output, new Regex(@"^new -> (.+)\n(local -> \1\n)+redis -> \1\n"));
@@ -336,7 +336,7 @@ namespace Backend.Tests
         public void RedisKeepsTheTimeForFiveSeconds()
         {
             Redis.Database.KeyDelete("time");
-            using (var run = new ProgramRun("RedisExample", "localhost:6379"))
+            using (var run = new ProgramRun("RedisExample", Redis.ConnectionString))
                 AssertTimeCachedForFiveSeconds(run);
         }
 
